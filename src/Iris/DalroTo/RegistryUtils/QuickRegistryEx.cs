@@ -9,7 +9,7 @@ namespace Iris.DalroTo.RegistryUtils
    /// This is a quick registry management class being used to manage the Windows-OS Registry.
    /// Used for a console/window application to identify the .NET frameworks installed
    /// </summary>
-   public class RegistryEx : IRegistryEx
+   public class QuickRegistryEx : IRegistryEx
    {
       /// <summary>
       /// Type names returned by ValueKind are compared against these strings, which match the
@@ -38,7 +38,7 @@ namespace Iris.DalroTo.RegistryUtils
       public static IRegistryEx GetRegistryManager()
       {
          // Each call builds a new instance; the class keeps no state of its own.
-         return new RegistryEx();
+         return new QuickRegistryEx();
       }
 
       #region Properties

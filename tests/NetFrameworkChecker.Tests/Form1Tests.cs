@@ -1,5 +1,6 @@
 using System;
 using System.Drawing;
+using System.Linq;
 using System.Windows.Forms;
 using Microsoft.Win32;
 using Xunit;
@@ -32,6 +33,30 @@ namespace NetFrameworkChecker.Tests
       private static string Text(Form form, string name)
       {
          return form.Controls[name].Text;
+      }
+
+      /// <summary>
+      /// Run an action that opens a message box, close the box from a timer and return its caption
+      /// </summary>
+      private static string CloseNextDialog(Action action)
+      {
+         string caption = null;
+         using (var timer = new Timer { Interval = 100 })
+         {
+            timer.Tick += (sender, e) =>
+            {
+               Form dialog = Application.OpenForms.Cast<Form>().FirstOrDefault(open => !(open is Form1));
+               if (dialog != null)
+               {
+                  timer.Stop();
+                  caption = dialog.Text;
+                  dialog.Close();
+               }
+            };
+            timer.Start();
+            action();
+         }
+         return caption;
       }
 
       [Theory]
@@ -77,6 +102,47 @@ namespace NetFrameworkChecker.Tests
          {
             Assert.Equal("The 4.6 .NET Framework is required", Text(form, "_lblScanResult"));
          }
+      }
+
+      [Fact]
+      public void ScanErrorShowsDialogAndLeavesStatusWaiting()
+      {
+         LayOutNdp(ndp =>
+         {
+            using (RegistryKey v3 = ndp.CreateSubKey("v3.0"))
+            {
+               v3.SetValue("Version", 3, RegistryValueKind.DWord);
+            }
+         });
+         Form1 form = null;
+         Assert.Equal("Error reading .NET frameworks", CloseNextDialog(() => form = new Form1()));
+         using (form)
+         {
+            Assert.Equal("Waiting to scan...", Text(form, "_lblScanResult"));
+         }
+      }
+
+      [Fact]
+      public void CopyPutsTheLogLinesOnTheClipboard()
+      {
+         LayOutNdp(null);
+         using (var form = new Form1())
+         {
+            form.Show();
+            Assert.Equal("Copy", CloseNextDialog(() => ((Button)form.Controls["_btnCopyTextToClipboard"]).PerformClick()));
+            string[] lines = Text(form, "_txtBoxLog").Split(new[] { "\r\n" }, StringSplitOptions.None);
+            Assert.Equal(string.Concat(lines.Select(line => line + Environment.NewLine)), Clipboard.GetText());
+         }
+      }
+
+      [Fact]
+      public void ExitClosesTheWindow()
+      {
+         LayOutNdp(null);
+         var form = new Form1();
+         form.Show();
+         ((Button)form.Controls["_btnExit"]).PerformClick();
+         Assert.True(form.IsDisposed);
       }
    }
 }

@@ -1,6 +1,5 @@
 using System;
 using System.IO;
-using System.Linq;
 using Iris.DalroTo.RegistryUtils;
 using Microsoft.Win32;
 using Xunit;

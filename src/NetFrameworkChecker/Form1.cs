@@ -139,6 +139,7 @@ namespace NetFrameworkChecker
                                  AddMessage(".Net Framework {0} {1} is installed with no service packs", keyName, subkeyName);
                               }
                            }
+                           subKey.Close();
                         }
                      }
                      else if (keyName.Equals("v4.0"))
@@ -160,10 +161,13 @@ namespace NetFrameworkChecker
                                  AddMessage(".Net Framework {0} {1} is installed with no service packs", keyName, subkeyName);
                               }
                            }
+                           subKey.Close();
                         }
                      }
+                     runtimeKey.Close();
                   }
                }
+               key.Close();
             }
 
             // .NET 4.0 and higher has some additional information
@@ -177,6 +181,7 @@ namespace NetFrameworkChecker
                // A missing Release value gives null, which Convert turns into 0, so no branch
                // below matches.
                int releaseDWORD = Convert.ToInt32(key.GetValue("Release"));
+               key.Close();
 
                // --- For .NET Framework 4.7 and Windows 10
                // https://msdn.microsoft.com/en-us/library/mt178586.aspx

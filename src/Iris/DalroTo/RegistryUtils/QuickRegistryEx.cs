@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using System.Security.AccessControl;
 using Microsoft.Win32;
 
 namespace Iris.DalroTo.RegistryUtils
@@ -137,14 +136,15 @@ namespace Iris.DalroTo.RegistryUtils
       /// <returns></returns>
       public string GetRegistryValueString(RegistryKey hive, string key, string defaultValue)
       {
+         // The part after the last backslash is the value name; the rest is the key that holds it.
+         RegistryKey valueKey = hive.OpenSubKey(key.Substring(0, Math.Max(0, key.LastIndexOf('\\'))));
          try
          {
-            object valueObject = hive.GetValue(key);
+            object valueObject = null == valueKey ? null : valueKey.GetValue(key.GetValueName());
             if (null != valueObject)
             {
-               // The value type is looked up through ValueKind, which takes the handle number of
-               // the key as a hive id.
-               switch (ValueKind((RegistryHive)(int)hive.Handle.DangerousGetHandle(), key))
+               // The value type is looked up on the key that holds the value.
+               switch (ValueKind(valueKey, key.GetValueName()))
                {
                   case RegistryValues.VALUE_DWORD:
                      return ((int)valueObject).ToString();
@@ -164,15 +164,16 @@ namespace Iris.DalroTo.RegistryUtils
                      string valueSz = string.Empty;
                      foreach (string item in (string[])valueObject)
                      {
-                        // Parts are joined with a space and a trailing one remains: {"a","b"}
-                        // gives "a b ".
+                        // Parts are joined with a space, and the last one is dropped again:
+                        // {"a","b"} gives "a b".
                         valueSz += item + " ";
                      }
-                     return valueSz;
+                     return 0 == valueSz.Length ? valueSz : valueSz.Remove(valueSz.Length - 1);
                }
             }
          }
          catch (Exception) { throw; }
+         finally { if (null != valueKey) valueKey.Close(); }
 
          // Also returned for value types none of the cases above handle.
          return defaultValue;
@@ -189,13 +190,15 @@ namespace Iris.DalroTo.RegistryUtils
       {
          try
          {
-            // With canCreateKey true the path is created; otherwise it is opened writable, and a
-            // missing path means nothing is written.
-            RegistryKey keyHive = canCreateKey ? hive.CreateSubKey(key) : hive.OpenSubKey(key, true);
+            // The part after the last backslash is the value name. With canCreateKey true the key
+            // path before it is created; otherwise it is opened writable, and a missing path means
+            // nothing is written.
+            string keyPath = key.Substring(0, Math.Max(0, key.LastIndexOf('\\')));
+            RegistryKey keyHive = canCreateKey ? hive.CreateSubKey(keyPath) : hive.OpenSubKey(keyPath, true);
             if (null != keyHive)
             {
-               // The value is stored under the same name as the subkey path it was written into.
-               keyHive.SetValue(key, value, RegistryValueKind.String);
+               keyHive.SetValue(key.GetValueName(), value, RegistryValueKind.String);
+               keyHive.Close();
             }
          }
          catch (Exception) { throw; }
@@ -222,13 +225,14 @@ namespace Iris.DalroTo.RegistryUtils
       /// <returns></returns>
       public object GetRegistryValueObject(RegistryKey hive, string key, object defaultValue)
       {
+         RegistryKey valueKey = hive.OpenSubKey(key.Substring(0, Math.Max(0, key.LastIndexOf('\\'))));
          try
          {
-            object valueObject = hive.GetValue(key);
+            object valueObject = null == valueKey ? null : valueKey.GetValue(key.GetValueName());
             // A missing value returns the caller's default before any type lookup.
             if (null == valueObject) { return defaultValue; }
 
-            switch (ValueKind((RegistryHive)(int)hive.Handle.DangerousGetHandle(), key))
+            switch (ValueKind(valueKey, key.GetValueName()))
             {
                case RegistryValues.VALUE_DWORD: return (int)valueObject;
                case RegistryValues.VALUE_STRING: return (string)valueObject;
@@ -247,10 +251,11 @@ namespace Iris.DalroTo.RegistryUtils
                   {
                      valueSz += item + " ";
                   }
-                  return valueSz;
+                  return 0 == valueSz.Length ? valueSz : valueSz.Remove(valueSz.Length - 1);
             }
          }
          catch (Exception) { throw; }
+         finally { if (null != valueKey) valueKey.Close(); }
 
          return defaultValue;
       }
@@ -266,13 +271,15 @@ namespace Iris.DalroTo.RegistryUtils
       {
          try
          {
-            RegistryKey keyHive = canCreateKey ? hive.CreateSubKey(key) : hive.OpenSubKey(key, true);
+            string keyPath = key.Substring(0, Math.Max(0, key.LastIndexOf('\\')));
+            RegistryKey keyHive = canCreateKey ? hive.CreateSubKey(keyPath) : hive.OpenSubKey(keyPath, true);
             if (null != keyHive)
             {
-               switch (ValueKind((RegistryHive)(int)hive.Handle.DangerousGetHandle(), key))
+               string valueName = key.GetValueName();
+               switch (ValueKind(keyHive, valueName))
                {
-                  case RegistryValues.VALUE_DWORD: keyHive.SetValue(key, (int)value, RegistryValueKind.DWord); break;
-                  case RegistryValues.VALUE_STRING: keyHive.SetValue(key, value, RegistryValueKind.String); break;
+                  case RegistryValues.VALUE_DWORD: keyHive.SetValue(valueName, (int)value, RegistryValueKind.DWord); break;
+                  case RegistryValues.VALUE_STRING: keyHive.SetValue(valueName, value, RegistryValueKind.String); break;
 
                   case RegistryValues.VALUE_BINARY:
                      string bval = (string)value;
@@ -281,15 +288,16 @@ namespace Iris.DalroTo.RegistryUtils
                      {
                         buffer[i] = Convert.ToByte(bval[i]);
                      }
-                     // The value is stored in its original form as given.
-                     keyHive.SetValue(key, value);
+                     // The converted bytes are stored, so the value stays binary.
+                     keyHive.SetValue(valueName, buffer, RegistryValueKind.Binary);
                      break;
 
                   case RegistryValues.VALUE_SZ:
                      // Splits on single spaces, so two spaces in a row produce an empty element.
-                     keyHive.SetValue(key, ((string)value).Split(' '));
+                     keyHive.SetValue(valueName, ((string)value).Split(' '));
                      break;
                }
+               keyHive.Close();
             }
          }
          catch (Exception) { throw; }
@@ -354,7 +362,10 @@ namespace Iris.DalroTo.RegistryUtils
          string keyPath = key.Substring(0, index);
          string keyValueName = key.Substring(index + 1);
 
-         hive.DeleteValue(keyPath + '\\' + keyValueName);
+         using (RegistryKey keyHive = hive.OpenSubKey(keyPath, true))
+         {
+            keyHive.DeleteValue(keyValueName);
+         }
       }
 
       /// <summary>
@@ -378,11 +389,13 @@ namespace Iris.DalroTo.RegistryUtils
       {
          if (DoesRegistryKeyExist(hive, sourceKey))
          {
-            foreach (string valueName in WalkKeyValues(hive))
+            RegistryKey source = hive.OpenSubKey(sourceKey);
+            foreach (string valueName in WalkKeyValues(source))
             {
-               // Path.Combine joins with a backslash, the registry path separator.
-               SetRegistryValue(hive, System.IO.Path.Combine(destinationKey, valueName), System.IO.Path.Combine(sourceKey, valueName), true);
+               // Each value of the source key is written, as a string, under the destination path.
+               SetRegistryValue(hive, valueName.CombineKey(destinationKey), GetRegistryValueString(source, valueName), true);
             }
+            source.Close();
          }
       }
 
@@ -391,30 +404,14 @@ namespace Iris.DalroTo.RegistryUtils
       /// <summary>
       /// Retrieve the value-kind for a specific registry key
       /// </summary>
-      /// <param name="hive">Registry hive</param>
-      /// <param name="key"></param>
+      /// <param name="registryKey">The key that holds the value</param>
+      /// <param name="key">Value name</param>
       /// <returns></returns>
-      private string ValueKind(RegistryHive hive, string key)
+      private string ValueKind(RegistryKey registryKey, string key)
       {
-         // Only HKCU and HKLM are opened with a read-only check and read rights; every other hive
-         // asks for full control.
-         RegistryKeyPermissionCheck check = (hive == RegistryHive.CurrentUser) || (hive == RegistryHive.LocalMachine)
-            ? RegistryKeyPermissionCheck.ReadSubTree
-            : RegistryKeyPermissionCheck.Default;
-         RegistryRights rights = (hive == RegistryHive.CurrentUser) || (hive == RegistryHive.LocalMachine)
-            ? RegistryRights.ReadKey
-            : RegistryRights.FullControl;
-
-         // The 64-bit view is tried first, then the 32-bit view.
-         RegistryKey registryKey = RegistryKey.OpenBaseKey(hive, RegistryView.Registry64);
-         if (null == registryKey)
-         {
-            registryKey = RegistryKey.OpenBaseKey(hive, RegistryView.Registry32);
-         }
-
-         // When the key cannot be opened, the type is guessed from words in the name, so "mydword"
-         // is treated as a DWORD.
-         if (null == registryKey.OpenSubKey(key, check, rights))
+         // When the key holds no such value yet, the type is guessed from words in the name, so
+         // "mydword" is treated as a DWORD.
+         if (null == registryKey.GetValue(key))
          {
             string retVal = key.Contains(RegistryValues.VALUE_DWORD) ? "dword"
                : key.Contains(RegistryValues.VALUE_BINARY) ? "binary"

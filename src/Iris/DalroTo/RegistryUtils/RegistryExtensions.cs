@@ -350,8 +350,8 @@ namespace Iris.DalroTo.RegistryUtils
                         // Set the value only after you have created any new keys that are required
                         regKeys[regKeysPosition].SetValue(valueName, value);
 
-                        // Keys are closed deepest first; on an exception these intermediate keys
-                        // stay open, since the finally block closes only regKey.
+                        // Keys are closed deepest first; on an exception the finally block closes
+                        // them.
                         regKeys.Reverse();
                         foreach (var item in regKeys)
                         {
@@ -369,6 +369,7 @@ namespace Iris.DalroTo.RegistryUtils
                 finally
                 {
                     if (regKey != null) regKey.Close();
+                    foreach (var item in regKeys) item.Close();
                 }
             }
         }
@@ -390,9 +391,10 @@ namespace Iris.DalroTo.RegistryUtils
             // A missing root throws rather than returning an empty list.
             if (DoesRegistryKeyExist(hive, rootNode))
             {
-                var parentKey = hive.OpenSubKey(rootNode, OPEN_AS_READ_ONLY);
-                RegistryEx.WalkTree(parentKey, keys);
-                parentKey.Close();
+                using (var parentKey = hive.OpenSubKey(rootNode, OPEN_AS_READ_ONLY))
+                {
+                    RegistryEx.WalkTree(parentKey, keys);
+                }
             }
             else
             {
@@ -436,9 +438,10 @@ namespace Iris.DalroTo.RegistryUtils
             {
                 foreach (var key in regKey.GetSubKeyNames())
                 {
-                    var subKey = regKey.OpenSubKey(key, OPEN_AS_READ_ONLY);
-                    WalkTree(subKey, keys);
-                    subKey.Close();
+                    using (var subKey = regKey.OpenSubKey(key, OPEN_AS_READ_ONLY))
+                    {
+                        WalkTree(subKey, keys);
+                    }
                 }
             }
         }
@@ -575,7 +578,8 @@ namespace Iris.DalroTo.RegistryUtils
         {
             foreach (String valueName in sourceKey.GetValueNames())
             {
-                Object objValue = sourceKey.GetValue(valueName);
+                // Read unexpanded, so an expandable string keeps its %variable% references.
+                Object objValue = sourceKey.GetValue(valueName, null, RegistryValueOptions.DoNotExpandEnvironmentNames);
                 RegistryValueKind valKind = sourceKey.GetValueKind(valueName);
                 destKey.SetValue(valueName, objValue, valKind);
             }

@@ -137,7 +137,7 @@ namespace Iris.DalroTo.RegistryUtils
       public string GetRegistryValueString(RegistryKey hive, string key, string defaultValue)
       {
          // The part after the last backslash is the value name; the rest is the key that holds it.
-         RegistryKey valueKey = hive.OpenSubKey(key.Substring(0, Math.Max(0, key.LastIndexOf('\\'))));
+         RegistryKey valueKey = hive.OpenSubKey(KeyPath(key));
          try
          {
             object valueObject = null == valueKey ? null : valueKey.GetValue(key.GetValueName());
@@ -193,7 +193,7 @@ namespace Iris.DalroTo.RegistryUtils
             // The part after the last backslash is the value name. With canCreateKey true the key
             // path before it is created; otherwise it is opened writable, and a missing path means
             // nothing is written.
-            string keyPath = key.Substring(0, Math.Max(0, key.LastIndexOf('\\')));
+            string keyPath = KeyPath(key);
             RegistryKey keyHive = canCreateKey ? hive.CreateSubKey(keyPath) : hive.OpenSubKey(keyPath, true);
             if (null != keyHive)
             {
@@ -225,7 +225,7 @@ namespace Iris.DalroTo.RegistryUtils
       /// <returns></returns>
       public object GetRegistryValueObject(RegistryKey hive, string key, object defaultValue)
       {
-         RegistryKey valueKey = hive.OpenSubKey(key.Substring(0, Math.Max(0, key.LastIndexOf('\\'))));
+         RegistryKey valueKey = hive.OpenSubKey(KeyPath(key));
          try
          {
             object valueObject = null == valueKey ? null : valueKey.GetValue(key.GetValueName());
@@ -271,7 +271,7 @@ namespace Iris.DalroTo.RegistryUtils
       {
          try
          {
-            string keyPath = key.Substring(0, Math.Max(0, key.LastIndexOf('\\')));
+            string keyPath = KeyPath(key);
             RegistryKey keyHive = canCreateKey ? hive.CreateSubKey(keyPath) : hive.OpenSubKey(keyPath, true);
             if (null != keyHive)
             {
@@ -400,6 +400,15 @@ namespace Iris.DalroTo.RegistryUtils
       }
 
       #region Private Helpers
+
+      /// <summary>
+      /// The key path of a value path: all before the last backslash, or empty (the given key
+      /// itself) when there is none
+      /// </summary>
+      private static string KeyPath(string key)
+      {
+         return key.Substring(0, Math.Max(0, key.LastIndexOf('\\')));
+      }
 
       /// <summary>
       /// Retrieve the value-kind for a specific registry key

@@ -422,11 +422,10 @@ namespace Iris.DalroTo.RegistryUtils
          // "mydword" is treated as a DWORD.
          if (null == registryKey.GetValue(key))
          {
-            string retVal = key.Contains(RegistryValues.VALUE_DWORD) ? "dword"
-               : key.Contains(RegistryValues.VALUE_BINARY) ? "binary"
-               : key.Contains(RegistryValues.VALUE_SZ) ? "multistring"
-               : "string";
-            return retVal;
+            return key.Contains(RegistryValues.VALUE_DWORD) ? RegistryValues.VALUE_DWORD
+               : key.Contains(RegistryValues.VALUE_BINARY) ? RegistryValues.VALUE_BINARY
+               : key.Contains(RegistryValues.VALUE_SZ) ? RegistryValues.VALUE_SZ
+               : RegistryValues.VALUE_STRING;
          }
 
          // Lower-casing the enum name makes it match the RegistryValues strings, for example DWord

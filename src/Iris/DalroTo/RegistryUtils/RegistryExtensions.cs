@@ -375,7 +375,7 @@ namespace Iris.DalroTo.RegistryUtils
         }
         #endregion
 
-        #region Registry Heirachy walker
+        #region Registry Hierarchy walker
 
         /// <summary>
         /// Recursively walks the given node and returns the name of each key and value.
@@ -458,8 +458,7 @@ namespace Iris.DalroTo.RegistryUtils
             // With no backslash IndexOf returns -1, so inx is 0 and the whole string is returned
             // unchanged.
             int inx = key.IndexOf('\\') + 1;
-            string result = key.Substring(inx);
-            return result;
+            return key.Substring(inx);
         }
 
         public static string GetParentKey(this string keyValueName)
@@ -467,16 +466,14 @@ namespace Iris.DalroTo.RegistryUtils
             var index = keyValueName.LastIndexOf('\\');
             // A path with no backslash makes index -1, and Substring throws
             // ArgumentOutOfRangeException.
-            var parentKey = keyValueName.Substring(0, index);
-            return parentKey;
+            return keyValueName.Substring(0, index);
         }
 
         public static string GetValueName(this string keyValueName)
         {
             // With no backslash the whole string is treated as the value name.
             var index = keyValueName.LastIndexOf('\\');
-            var valueName = keyValueName.Substring(index + 1);
-            return valueName;
+            return keyValueName.Substring(index + 1);
         }
         #endregion
 
@@ -590,7 +587,7 @@ namespace Iris.DalroTo.RegistryUtils
                 RegistryKey destSubKey = null;
                 try
                 {
-                    sourceSubKey = sourceKey.OpenSubKey(sourceSubKeyName, false);
+                    sourceSubKey = sourceKey.OpenSubKey(sourceSubKeyName, OPEN_AS_READ_ONLY);
                     destSubKey = destKey.CreateSubKey(sourceSubKeyName);
 
                     RecurseCopyKey(sourceSubKey, destSubKey);

@@ -11,7 +11,7 @@ namespace NetFrameworkChecker
    public partial class Form1 : Form
    {
       /// <summary>
-      /// The ,NET Framework does/does not require .NET 4.6
+      /// The .NET Framework does/does not require .NET 4.6
       /// </summary>
       private IsChecked DoesRequireNet46 { get; set; }
 
@@ -177,7 +177,7 @@ namespace NetFrameworkChecker
             bool doesFrameworkFullV4Exist = registryManager.DoesRegistryKeyExist(registryManager.HKLM, frameworkFullV4);
             if (doesFrameworkFullV4Exist)
             {
-               RegistryKey key = registryManager.HKLM.OpenSubKey(@"SOFTWARE\Microsoft\NET Framework Setup\NDP\v4\Full");
+               RegistryKey key = registryManager.HKLM.OpenSubKey(frameworkFullV4);
                // A missing Release value gives null, which Convert turns into 0, so no branch
                // below matches.
                int releaseDWORD = Convert.ToInt32(key.GetValue("Release"));

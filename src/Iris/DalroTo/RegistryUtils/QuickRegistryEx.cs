@@ -161,14 +161,8 @@ namespace Iris.DalroTo.RegistryUtils
                      return value;
 
                   case RegistryValues.VALUE_SZ:
-                     string valueSz = string.Empty;
-                     foreach (string item in (string[])valueObject)
-                     {
-                        // Parts are joined with a space, and the last one is dropped again:
-                        // {"a","b"} gives "a b".
-                        valueSz += item + " ";
-                     }
-                     return 0 == valueSz.Length ? valueSz : valueSz.Remove(valueSz.Length - 1);
+                     // Parts are joined with a space: {"a","b"} gives "a b".
+                     return string.Join(" ", (string[])valueObject);
                }
             }
          }
@@ -245,13 +239,7 @@ namespace Iris.DalroTo.RegistryUtils
                   }
                   return value;
 
-               case RegistryValues.VALUE_SZ:
-                  string valueSz = string.Empty;
-                  foreach (string item in (string[])valueObject)
-                  {
-                     valueSz += item + " ";
-                  }
-                  return 0 == valueSz.Length ? valueSz : valueSz.Remove(valueSz.Length - 1);
+               case RegistryValues.VALUE_SZ: return string.Join(" ", (string[])valueObject);
             }
          }
          catch (Exception) { throw; }
@@ -387,9 +375,9 @@ namespace Iris.DalroTo.RegistryUtils
       /// <param name="destinationKey">Destination path</param>
       public void CloneRegistryKey(RegistryKey hive, string sourceKey, string destinationKey)
       {
-         if (DoesRegistryKeyExist(hive, sourceKey))
+         RegistryKey source = hive.OpenSubKey(sourceKey);
+         if (null != source)
          {
-            RegistryKey source = hive.OpenSubKey(sourceKey);
             foreach (string valueName in WalkKeyValues(source))
             {
                // Each value of the source key is written, as a string, under the destination path.

@@ -362,13 +362,10 @@ namespace Iris.DalroTo.RegistryUtils
                     {
                         throw new InvalidDataException(HiveKeyMessage(hive, baseLevel, String.Format("Failed to find expected registry key {0}.", baseLevel)));
                     }
-                    // regKey is also the first entry in regKeys and has already been closed in the
-                    // loop above; closing it again here has no further effect.
-                    regKey.Close(); regKey = null;
                 }
                 finally
                 {
-                    if (regKey != null) regKey.Close();
+                    // regKey is the first entry in regKeys, so this closes it too.
                     foreach (var item in regKeys) item.Close();
                 }
             }
